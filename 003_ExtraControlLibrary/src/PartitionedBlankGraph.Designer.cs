@@ -1,0 +1,37 @@
+namespace ExtraControlLibrary
+{
+  public partial class PartitionedBlankGraph
+  {
+    /// <summary>
+    /// Required designer variable.
+    /// </summary>
+    private System.ComponentModel.IContainer components = null;
+
+    /// <summary>
+    /// Clean up any resources being used.
+    /// </summary>
+    /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing && (components != null))
+      {
+        components.Dispose();
+      }
+
+      base.Dispose(disposing);
+    }
+
+    /// <summary>
+    /// Required method for Designer support.
+    /// </summary>
+    private void InitializeComponent()
+    {
+      this.SuspendLayout();
+      this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+      this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+      this.Name = "PartitionedBlankGraph";
+      this.Size = new System.Drawing.Size(383, 300);
+      this.ResumeLayout(false);
+    }
+  }
+}
