@@ -108,7 +108,7 @@ namespace TorteDex.ModelFramework.Models
         public override Vector Parameters
         {
             get { return parameters; }
-            protected set { parameters = value; }
+            set { parameters = value; }
         }
 
         /// <summary>
@@ -155,10 +155,10 @@ namespace TorteDex.ModelFramework.Models
             return success;
         }
 
-        public override void ComputeResidualsAndLL()
+        public override void ComputeResidualsAndOutputs()
         {
             TorteDex.ModelFramework.Data.TimeSeries resids = new TorteDex.ModelFramework.Data.TimeSeries();
-            LastLogLikelihood = ComputeLogLikelihood(Parameters, resids);
+            GoodnessOfFit = ComputeLogLikelihood(Parameters, resids);
             this.residuals = resids;
         }
 
@@ -175,7 +175,7 @@ namespace TorteDex.ModelFramework.Models
         /// <summary>
         /// Returns the log-Likelihood of the model
         /// </summary>
-        public override double LogLikelihood(Vector parameter)
+        public override double LogLikelihood(Vector parameter, double penaltyFactor)
         {
             return ComputeLogLikelihood(parameter, null);
         }
@@ -284,7 +284,7 @@ namespace TorteDex.ModelFramework.Models
             throw new NotImplementedException();
         }
 
-        public override object BuildForecasts(object inputs)
+        public object BuildForecasts(object inputs)
         {
             MessageBox.Show("Forecasting not yet implemented for Switching AR models.", "Error");
             return null;
@@ -312,7 +312,7 @@ namespace TorteDex.ModelFramework.Models
             LocalInitializeParameters();
         }
 
-        public override Matrix EstimatePredictiveLogReturnDistributions(int t, Matrix thresholds)
+        public Matrix EstimatePredictiveLogReturnDistributions(int t, Matrix thresholds)
         {
             throw new NotImplementedException();
         }
