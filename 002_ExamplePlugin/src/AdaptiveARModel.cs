@@ -142,7 +142,7 @@ namespace ExamplePlugin
         /// <param name="param">A vector of parameter values.</param>
         /// <returns>A <c>MathNet.Numerics.LinearAlgebra.Vector</c> of model values in
         /// ParameterSpace.</returns>
-        public Vector ParameterToCube(MathNet.Numerics.LinearAlgebra.Vector param)
+        protected override Vector ParameterToCube(MathNet.Numerics.LinearAlgebra.Vector param)
         {
             Vector result = new Vector(4);
             // Each coordinate maps into (0,1). For example, Sigma 1 gives 0.5, Bandwidth 30 gives
@@ -163,7 +163,7 @@ namespace ExamplePlugin
         /// </summary>
         /// <param name="cube">A vector of cube coordinates.</param>
         /// <returns>MathNet.Numerics.LinearAlgebra.Vector.</returns>
-        public Vector CubeToParameter(MathNet.Numerics.LinearAlgebra.Vector cube)
+        protected override Vector CubeToParameter(MathNet.Numerics.LinearAlgebra.Vector cube)
         {
             Vector result = new Vector(4);
             // This inverts ParameterToCube coordinate by coordinate. Cube values of exactly 0 or 1

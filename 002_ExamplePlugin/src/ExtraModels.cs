@@ -9,6 +9,7 @@ using System.Reflection;
 using TorteDex;
 using System.Windows.Forms;
 using CronosII;
+using TorteDex.ModelFramework.Models;
 
 namespace ExamplePlugin
 {
