@@ -7,8 +7,6 @@ namespace ExtraControlLibrary
   using System.Drawing.Design;
   using System.Windows.Forms;
 
-  using MathNet.Iridium.Core;
-  using TorteDex.BaseClasses;
   using PdfSharp.Drawing;
 
   /// <summary>

@@ -887,6 +887,9 @@ namespace ExtraControlLibrary
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.Name = "XYPlotBox";
             this.Size = new System.Drawing.Size(280, 261);
+            this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.PlotBox_MouseDown);
+            this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.PlotBox_MouseMove);
+            this.MouseUp += new System.Windows.Forms.MouseEventHandler(this.PlotBox_MouseUp);
             this.ResumeLayout(false);
 
         }

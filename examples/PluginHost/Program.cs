@@ -1,11 +1,11 @@
 using System;
 using System.Drawing;
-using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using CronosII;
+using Examples;
 using TorteDex.ModelFramework;
 using TorteDex.ModelFramework.Data;
 
@@ -73,26 +73,11 @@ namespace PluginHost
             Console.WriteLine(text);
         }
 
-        /// <summary>
-        /// Reads one "yyyy-MM-dd,value" a line.
-        /// </summary>
-        public static TimeSeries ReadCsv(string path)
-        {
-            TimeSeries series = new TimeSeries { Title = Path.GetFileNameWithoutExtension(path) };
-            foreach (string line in File.ReadAllLines(path))
-            {
-                string[] fields = line.Split(',');
-                if (fields.Length == 2)
-                    series.Add(DateTime.ParseExact(fields[0].Trim(), "yyyy-MM-dd", CultureInfo.InvariantCulture), double.Parse(fields[1], CultureInfo.InvariantCulture));
-            }
-            return series;
-        }
-
         [STAThread]
         public static void Main(string[] args)
         {
             Application.EnableVisualStyles();
-            Application.Run(new HostForm(args.Length > 0 ? ReadCsv(args[0]) : null));
+            Application.Run(new HostForm(args.Length > 0 ? SampleCsv.Read(args[0]) : null));
         }
     }
 }
