@@ -39,8 +39,8 @@ namespace TorteDex.Tests
 
         class MouseTextLister : TextLister
         {
-            public void Move(int x, int y) { OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, x, y, 0)); }
-            public void Click(int x, int y) { OnMouseClick(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)); }
+            public void MoveTo(int x, int y) { OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, x, y, 0)); }
+            public void ClickAt(int x, int y) { OnMouseClick(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)); }
         }
 
         static Matrix Rows(params double[][] rows)
@@ -190,14 +190,14 @@ namespace TorteDex.Tests
             List<int> selected = new List<int>();
             lister.SelectionEvent += (sender, e) => selected.Add(e.selectedIndex);
 
-            lister.Move(12, 10 + lineHeight + 3);
+            lister.MoveTo(12, 10 + lineHeight + 3);
             Assert.Equal(1, lister.SelectedIndex);
             bitmap = Paint(lister);
             Assert.True(Is(bitmap, 9, 10 + lineHeight + 1, SystemColors.MenuHighlight));
             Assert.False(Is(bitmap, 9, 10 + 1, SystemColors.MenuHighlight));
 
-            lister.Click(12, 10 + 2 * lineHeight + 3);
-            lister.Click(300, 250);
+            lister.ClickAt(12, 10 + 2 * lineHeight + 3);
+            lister.ClickAt(300, 250);
             Assert.Equal(new[] { 2, -1 }, selected);
 
             Size size = lister.GetPixelSize();
