@@ -49,7 +49,6 @@ namespace ControlsExample
                 if (series[i] > max) { max = series[i]; maxAt = i; }
             }
             lagPlot.SetMatrix(lagData);
-            lagPlot.TimeMode = false;
             lagPlot.RegionSelectEvent += (sender, e) =>
                 Text = string.Format("Region x {0:0.00} to {1:0.00}, y {2:0.00} to {3:0.00}", e.x1, e.x2, e.y1, e.y2);
 
