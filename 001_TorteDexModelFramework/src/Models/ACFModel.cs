@@ -90,7 +90,7 @@ namespace TorteDex.ModelFramework.Models
             if (!(param[1] > 0)) return false;
             for (int k = 2; k < order + 2; k++)
                 if (Math.Abs(param[k]) >= 1) return false;
-            return !double.IsNaN(Filter(param, values, null, null, null));
+            return !double.IsNaN(Filter(param, values, null, null));
         }
 
         protected override Vector ComputeConsequentialParameters(Vector parameter)
@@ -124,13 +124,13 @@ namespace TorteDex.ModelFramework.Models
         /// </summary>
         public override double LogLikelihood(Vector parameter, double penaltyFactor)
         {
-            return Filter(parameter, values, null, null, null);
+            return Filter(parameter, values, null, null);
         }
 
         public override void ComputeResidualsAndOutputs()
         {
             TimeSeries resids = new TimeSeries();
-            GoodnessOfFit = Filter(Parameters, values, resids, null, null);
+            GoodnessOfFit = Filter(Parameters, values, resids, null);
             residuals = resids;
         }
 
@@ -150,7 +150,8 @@ namespace TorteDex.ModelFramework.Models
             StandardDistribution unitNormal =
                 new StandardDistribution(new AdditiveLaggedFibonacciRandomSource(randomSeed));
             double[] simulated = new double[dates.Count];
-            Filter(Parameters, null, null, t => unitNormal.NextDouble(), simulated);
+            for (int t = 0; t < simulated.Length; t++) simulated[t] = unitNormal.NextDouble();
+            Filter(Parameters, null, null, simulated);
 
             TimeSeries simulatedData = new TimeSeries();
             for (int t = 0; t < dates.Count; t++)
@@ -172,10 +173,10 @@ namespace TorteDex.ModelFramework.Models
         /// predicted from the earlier innovations with variance v(n); only the last order
         /// coefficients are non-zero, since later autocovariances are. Returns the log-likelihood
         /// of the series (NaN once a prediction variance is not positive), adds the standardized
-        /// innovations to resids when given, and with innovation and simulated given draws a path
-        /// instead of reading one.
+        /// innovations to resids when given. With simulated given, it holds standard normal draws
+        /// in place of a series, and each is replaced by the value it drives.
         /// </summary>
-        private double Filter(Vector param, TimeSeries series, TimeSeries resids, Func<int, double> innovation, double[] simulated)
+        private double Filter(Vector param, TimeSeries series, TimeSeries resids, double[] simulated)
         {
             int n = simulated != null ? simulated.Length : series.Count;
             double mu = param[0];
@@ -203,7 +204,7 @@ namespace TorteDex.ModelFramework.Models
                 }
                 if (!(v[t] > 0)) return double.NaN;
 
-                double value = simulated != null ? prediction + Math.Sqrt(v[t]) * innovation(t) : series[t];
+                double value = simulated != null ? prediction + Math.Sqrt(v[t]) * simulated[t] : series[t];
                 if (simulated != null) simulated[t] = value;
                 errors[t] = value - prediction;
                 logLikelihood += -0.5 * (Math.Log(2 * Math.PI * v[t]) + errors[t] * errors[t] / v[t]);
