@@ -247,9 +247,9 @@ namespace ExamplePlugin
                 // Goodness of fit is the Gaussian log-likelihood of the one-step errors, the same
                 // sum LogLikelihood computes.
                 goodness += z.LogProbabilityDensity(0.0, Sigma);
-                // Residuals are stored standardised as (z - Mu)/Sigma. The log-density above uses
+                // Residuals are stored standardised as z/Sigma. The log-density above uses
                 // z centred at 0.
-                residual.Add(values.TimeStamp(t), (z - Mu) / Sigma, false);
+                residual.Add(values.TimeStamp(t), z / Sigma, false);
 
             }
 
@@ -407,11 +407,11 @@ namespace ExamplePlugin
             if (ParameterStates[1]== ParameterState.ConsequentialMLE)
             {
                 // GetOneStepPredictor reads Bandwidth, Mu and AveragePhi through Parameters, so
-                // the candidate vector is swapped in and restored afterwards. Mu here comes from
-                // the incoming vector, not from the sample mean just placed in cloned[0].
+                // the candidate vector, with the sample mean just placed in cloned[0], is swapped
+                // in and restored afterwards.
                 Vector saved = Parameters;
                 double sum = 0.0;
-                this.Parameters = parameter;
+                this.Parameters = cloned;
                 for (int t = 0; t < values.Count; t++)
                 {
                     double error = values[t] - GetOneStepPredictor(t, values);

@@ -67,6 +67,7 @@ namespace TorteDex.Tests
             for (int t = 0; t < series.Count; t++)
                 Assert.Equal(series.TimeStamp(t), model.Residuals.TimeStamp(t));
             Assert.InRange(model.Residuals.SampleVariance(), 0.5, 2.0);
+            Assert.Equal((series[0] - model.Parameters[0]) / model.Parameters[1], model.Residuals[0], 12);
         }
 
         [Fact]

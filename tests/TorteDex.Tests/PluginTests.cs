@@ -113,7 +113,7 @@ namespace TorteDex.Tests
         {
             List<DateTime> dates = Enumerable.Range(0, 300).Select(t => new DateTime(2019, 1, 1).AddDays(t)).ToList();
             AdaptiveARModel generator = new AdaptiveARModel();
-            generator.Parameters = new Vector(new double[] { 0.0, 1.0, 10.0, 0.5 });
+            generator.Parameters = new Vector(new double[] { 50.0, 1.0, 10.0, 0.5 });
             TimeSeries simulated = (TimeSeries)generator.SimulateData(dates, 42);
             Assert.Equal("Simul.", simulated.Title);
             Assert.Equal(dates, Enumerable.Range(0, simulated.Count).Select(simulated.TimeStamp));
@@ -125,6 +125,7 @@ namespace TorteDex.Tests
             Vector fitted = model.Parameters;
 
             Assert.Equal(simulated.SampleMean(), fitted[0], 10);
+            Assert.InRange(fitted[1], 0.85, 1.15);
             Assert.Equal(model.Complete(new Vector(new double[] { 0.0, 1.0, fitted[2], fitted[3] }))[1], fitted[1], 10);
             Assert.True(model.GoodnessOfFit >= model.LogLikelihood(start, 0));
             Assert.Equal(model.LogLikelihood(fitted, 0), model.GoodnessOfFit, 8);
@@ -137,11 +138,11 @@ namespace TorteDex.Tests
             model.Parameters = new Vector(new double[] { 1.0, 2.0, 2.5, 0.2 });
             model.ComputeResidualsAndOutputs();
 
-            // Up to t = 3 the forecast is Mu: (3 - 1 - 1) / 2.
-            Assert.Equal(0.5, model.Residuals[1], 12);
+            // Up to t = 3 the forecast is Mu: (3 - 1) / 2.
+            Assert.Equal(1.0, model.Residuals[1], 12);
             // At t = 5 three lags, the third weighted 0.5, give phi 0.4 * 2 / 4 + 0.6 * 0.2 = 0.32
-            // and the forecast 1 + 4 * 0.32 = 2.28: (4 - 2.28 - 1) / 2.
-            Assert.Equal(0.36, model.Residuals[5], 12);
+            // and the forecast 1 + 4 * 0.32 = 2.28: (4 - 2.28) / 2.
+            Assert.Equal(0.86, model.Residuals[5], 12);
         }
 
         [Fact]

@@ -201,9 +201,9 @@ namespace TorteDex.ModelFramework.Models
             double logLikelihood = 0;
             for (int t = 0; t < N; t++)
             {
-                // At t = 0 there is no prior value, so the first observation serves as its own lag
-                // and both regime means reduce to Phi * (values[0] - Mu) + Mu.
-                double v0 = t > 0 ? values[t - 1] - Mu : values[0] - Mu;
+                // At t = 0 there is no prior value, so the lag term is 0 and both regime means
+                // reduce to Mu.
+                double v0 = t > 0 ? values[t - 1] - Mu : 0.0;
                 double x0 = Phi1 * v0 + Mu;
                 double x1 = Phi2 * v0 + Mu;
                 double z = NormalDistributionExtensions.LogProbabilityDensity(values[t] - x0, 0, Sigma);
