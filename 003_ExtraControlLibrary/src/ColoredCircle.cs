@@ -40,8 +40,8 @@ namespace ExtraControlLibrary
             int pixelY = pb.MaptoYPixel(y0);
             int pixelY1 = pb.MaptoYPixel(y0 + radius);
             // Abs is needed because pixel y can fall as the data value rises. For example, if y0
-            // maps to 150 and y0+radius maps to 130, this gives 20.
-            int diameter = Math.Abs(pixelY1 - pixelY);
+            // maps to 150 and y0+radius maps to 130, this gives 40.
+            int diameter = 2 * Math.Abs(pixelY1 - pixelY);
             // Integer halving centres the ellipse on the point. An odd size loses a pixel on the
             // left and top.
             int halfdiameter = diameter / 2;

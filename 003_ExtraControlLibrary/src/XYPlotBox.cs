@@ -199,7 +199,7 @@ namespace ExtraControlLibrary
             // edge, so with x0 = 100 a tick at 120 reads 20.
             for (double x = seriesInfo[0].ystart; x <= seriesInfo[0].yend; x += seriesInfo[0].yunits)
                 if (x >= x0 && x <= x1)
-                    xvalues.Add(x - (timeIsRelative ? x0 : 0));
+                    xvalues.Add(x);
             List<string> xlabels;
             int numDigits = 1;
             bool hasDuplicates;
@@ -213,7 +213,7 @@ namespace ExtraControlLibrary
                 fmt += "e+0}";
                 foreach (double x in xvalues)
                 {
-                    string label = String.Format(fmt, x);
+                    string label = String.Format(fmt, x - (timeIsRelative ? x0 : 0));
                     if (xlabels.Contains(label)) hasDuplicates = true;
                     xlabels.Add(label);
                 }

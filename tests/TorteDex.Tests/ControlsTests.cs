@@ -144,6 +144,8 @@ namespace TorteDex.Tests
             Assert.Contains("(101'0) Tj", ticks);
             Assert.Contains("(2.0e+0) Tj", ticks);
             Assert.DoesNotContain("e+3) Tj", ticks);
+            string labelX = System.Text.RegularExpressions.Regex.Match(ticks, @"(\S+) \S+ Td\n\(2\.0e\+0\) Tj").Groups[1].Value;
+            Assert.InRange(double.Parse(labelX, System.Globalization.CultureInfo.InvariantCulture), xy.GraphRectangle.Left, xy.GraphRectangle.Right);
         }
 
         [Fact]
@@ -236,7 +238,7 @@ namespace TorteDex.Tests
             Assert.False(Is(bitmap, plot.MaptoXPixel(start.AddDays(35).Ticks), graph.Top + 2, Color.Pink));
 
             int cx = plot.MaptoXPixel(start.AddDays(45).Ticks), cy = plot.MaptoYPixel(12.0);
-            int radius = Math.Abs(plot.MaptoYPixel(14.0) - cy) / 2;
+            int radius = Math.Abs(plot.MaptoYPixel(14.0) - cy);
             Assert.Contains(Enumerable.Range(-2, 5), d => Is(bitmap, cx - radius, cy + d, Color.Red));
             Assert.True(Is(bitmap, plot.MaptoXPixel(start.AddDays(10).Ticks), plot.MaptoYPixel(18.0), Color.DarkGreen));
 
