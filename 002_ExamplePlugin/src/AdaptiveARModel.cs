@@ -477,8 +477,8 @@ namespace ExamplePlugin
         /// <returns><B>true</B> if sigma and bandwidth are not negative.</returns>
         protected override bool CheckParameterValidity(Vector param)
         {
-            if (Sigma < 0) return false;
-            if (Bandwidth < 0) return false;
+            if (param[1] < 0) return false;
+            if (param[2] < 0) return false;
             return true;
         }
 

@@ -25,6 +25,7 @@ namespace TorteDex.Tests
         class OpenAdaptiveModel : AdaptiveARModel
         {
             public Vector Complete(Vector p) { return ComputeConsequentialParameters(p); }
+            public bool IsValid(Vector p) { return CheckParameterValidity(p); }
         }
 
         class OpenACFModel : ACFModel
@@ -129,6 +130,9 @@ namespace TorteDex.Tests
             Assert.Equal(model.Complete(new Vector(new double[] { 0.0, 1.0, fitted[2], fitted[3] }))[1], fitted[1], 10);
             Assert.True(model.GoodnessOfFit >= model.LogLikelihood(start, 0));
             Assert.Equal(model.LogLikelihood(fitted, 0), model.GoodnessOfFit, 8);
+            // The candidate is judged, not the fitted parameters.
+            Assert.False(model.IsValid(new Vector(new double[] { 50.0, -1.0, 10.0, 0.5 })));
+            Assert.False(model.IsValid(new Vector(new double[] { 50.0, 1.0, -10.0, 0.5 })));
         }
 
         [Fact]
