@@ -109,6 +109,7 @@ namespace ExamplePlugin
                     new TorteDex.ModelFramework.Models.ACFModel(input.AROrder);
                 shell.DropIntoWorkspace(model);
             }
+            input.Dispose();
 
         }
 

@@ -456,6 +456,7 @@ namespace ExtraControlLibrary
                         double thisPixelY = pixelY[gogo];
                         PutPointMarker(g, xyPen, pixelX[gogo], thisPixelY);
                     }
+                    foreach (Pen p in pen) p.Dispose();
                 }
             }
         }

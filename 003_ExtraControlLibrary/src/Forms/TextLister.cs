@@ -64,7 +64,7 @@ namespace ExtraControlLibrary.Forms {
       public Size GetPixelSize() {
          Size ret = new Size(0, 0);
          Graphics g = this.CreateGraphics();
-         if (this.StringList == null) { return ret; };
+         if (this.StringList == null) { g.Dispose(); return ret; };
          Font f = SystemFonts.DefaultFont;
          try {
             int lineHeight = f.Height + 1;
@@ -80,6 +80,7 @@ namespace ExtraControlLibrary.Forms {
             ret = new Size(4 + 2 * this.xOffset + maxWidth, lineHeight * this.StringList.Count + 2 * this.yOffset + 4);
          } finally {
             if (f != null) { ((IDisposable)f).Dispose(); }
+            g.Dispose();
          }
          return ret;
       }
