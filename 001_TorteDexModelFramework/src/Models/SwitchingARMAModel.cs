@@ -55,14 +55,12 @@ namespace TorteDex.ModelFramework.Models
             get
             {
                 // Solve for the stationary dist of the Markov Chain
-                double pi1;
                 double p11 = PTransition11, p22 = PTransition22;
                 // Stationary probability of regime 1, solving pi1 = pi1 * p11 + (1 - pi1) * (1 -
                 // p22). Example: p11 = 0.9, p22 = 0.8 gives (0.8 - 1) / (1.7 - 2) = 2/3. The
                 // denominator is zero when both probabilities are 1, which CheckParameterValidity
                 // excludes.
-                pi1 = (p22 - 1) / (p11 + p22 - 2);
-                return pi1;
+                return (p22 - 1) / (p11 + p22 - 2);
             }
         }
 
@@ -101,7 +99,7 @@ namespace TorteDex.ModelFramework.Models
 
         public override string GetShortDescription()
         {
-            return string.Format("SwitchAR");
+            return "SwitchAR";
         }
 
         private Vector parameters;
@@ -157,7 +155,7 @@ namespace TorteDex.ModelFramework.Models
 
         public override void ComputeResidualsAndOutputs()
         {
-            TorteDex.ModelFramework.Data.TimeSeries resids = new TorteDex.ModelFramework.Data.TimeSeries();
+            TimeSeries resids = new TimeSeries();
             GoodnessOfFit = ComputeLogLikelihood(Parameters, resids);
             this.residuals = resids;
         }
@@ -185,7 +183,7 @@ namespace TorteDex.ModelFramework.Models
         /// restoring the stored vector at the end; an exception mid-loop leaves the candidate in
         /// place. When resids is non-null, one standardized residual per observation is appended.
         /// </summary>
-        private double ComputeLogLikelihood(Vector parameter, TorteDex.ModelFramework.Data.TimeSeries resids)
+        private double ComputeLogLikelihood(Vector parameter, TimeSeries resids)
         {
             Vector storedp = this.Parameters;
             Parameters = parameter;
@@ -197,7 +195,6 @@ namespace TorteDex.ModelFramework.Models
 
             // Compute the log-Likelihood following Hamilton's Filter algorithm
 
-            NormalDistribution normal = new NormalDistribution(0, Sigma);
             double logLikelihood = 0;
             for (int t = 0; t < N; t++)
             {
@@ -206,8 +203,8 @@ namespace TorteDex.ModelFramework.Models
                 double v0 = t > 0 ? values[t - 1] - Mu : 0.0;
                 double x0 = Phi1 * v0 + Mu;
                 double x1 = Phi2 * v0 + Mu;
-                double z = NormalDistributionExtensions.LogProbabilityDensity(values[t] - x0, 0, Sigma);
-                double o = NormalDistributionExtensions.LogProbabilityDensity(values[t] - x1, 0, Sigma);
+                double logP0 = NormalDistributionExtensions.LogProbabilityDensity(values[t] - x0, 0, Sigma);
+                double logP1 = NormalDistributionExtensions.LogProbabilityDensity(values[t] - x1, 0, Sigma);
 
                 if (resids != null)
                 {
@@ -220,18 +217,18 @@ namespace TorteDex.ModelFramework.Models
                 }
 
                 // Compute likelihood of observation t
-                double v_max = Math.Max(z, o);
-                z -= v_max;
-                o -= v_max;
-                double v = predictiveState[0] * Math.Exp(z) + predictiveState[1] * Math.Exp(o);
-                logLikelihood += Math.Log(v) + v_max;
+                double maxLogP = Math.Max(logP0, logP1);
+                logP0 -= maxLogP;
+                logP1 -= maxLogP;
+                double v = predictiveState[0] * Math.Exp(logP0) + predictiveState[1] * Math.Exp(logP1);
+                logLikelihood += Math.Log(v) + maxLogP;
 
                 // Update state probabilities using Bayes theorem
                 Vector conditionalState = new Vector(2); // Calculated state probabilities
                 // The shifted exponentials are proportional to the densities, so the common factor
                 // cancels when the vector is normalized below.
-                conditionalState[0] = predictiveState[0] * Math.Exp(z);
-                conditionalState[1] = predictiveState[1] * Math.Exp(o);
+                conditionalState[0] = predictiveState[0] * Math.Exp(logP0);
+                conditionalState[1] = predictiveState[1] * Math.Exp(logP1);
                 conditionalState *= 1.0 / conditionalState.Sum();
 
                 // Update predictive state (projected one step ahead)
@@ -261,8 +258,8 @@ namespace TorteDex.ModelFramework.Models
                 // Sets the noise variance from the sample variance as var * (1 - pi1 * Phi1^2 -
                 // pi2 * Phi2^2). MarginalP1 reads the candidate parameters swapped in above. A
                 // negative bracket gives NaN for Sigma.
-                double vchi = var * (1 - MarginalP1 * Phi1 * Phi1 - MarginalP2 * Phi2 * Phi2);
-                Sigma = Math.Sqrt(vchi);
+                double noiseVariance = var * (1 - MarginalP1 * Phi1 * Phi1 - MarginalP2 * Phi2 * Phi2);
+                Sigma = Math.Sqrt(noiseVariance);
             }
             if (ParameterStates[2] == Model.ParameterState.Consequential)
                 throw new ApplicationException("Phi1 cannot be consequential.");
@@ -342,7 +339,7 @@ namespace TorteDex.ModelFramework.Models
         /// Registers all points in a series with the model and uses the values for updating.
         /// </summary>
         /// <param name="series"></param>
-        public void Register(TorteDex.ModelFramework.Data.TimeSeries series)
+        public void Register(TimeSeries series)
         {
             for (int i = 0; i < series.Count; i++)
                 Register(series.TimeStamp(i), series[i]);
