@@ -142,7 +142,7 @@ namespace ExamplePlugin
         /// <param name="param">A vector of parameter values.</param>
         /// <returns>A <c>MathNet.Numerics.LinearAlgebra.Vector</c> of model values in
         /// ParameterSpace.</returns>
-        protected override Vector ParameterToCube(MathNet.Numerics.LinearAlgebra.Vector param)
+        protected override Vector ParameterToCube(Vector param)
         {
             Vector result = new Vector(4);
             // Each coordinate maps into (0,1). For example, Sigma 1 gives 0.5, Bandwidth 30 gives
@@ -163,7 +163,7 @@ namespace ExamplePlugin
         /// </summary>
         /// <param name="cube">A vector of cube coordinates.</param>
         /// <returns>MathNet.Numerics.LinearAlgebra.Vector.</returns>
-        protected override Vector CubeToParameter(MathNet.Numerics.LinearAlgebra.Vector cube)
+        protected override Vector CubeToParameter(Vector cube)
         {
             Vector result = new Vector(4);
             // This inverts ParameterToCube coordinate by coordinate. Cube values of exactly 0 or 1
@@ -183,7 +183,7 @@ namespace ExamplePlugin
         /// <returns>Short description of the sub model type.</returns>
         public override string GetShortDescription()
         {
-            return string.Format("Adaptive AR");
+            return "Adaptive AR";
         }
 
 
@@ -383,7 +383,7 @@ namespace ExamplePlugin
             // The coefficient blends the local lag-1 estimate and the long-run average with
             // weights 0.4 and 0.6. For example, a local estimate of 0.5 and AveragePhi 0.2 give
             // 0.4*0.5 + 0.6*0.2 = 0.32. The result is then clamped to [-1, 1].
-            double phi = AdaptiveWeight * numerator / denominator + 0.6 * AveragePhi;
+            double phi = AdaptiveWeight * numerator / denominator + (1 - AdaptiveWeight) * AveragePhi;
             if (phi > 1.0) phi = 1.0;
             if (phi < -1.0) phi = -1.0;
 

@@ -34,24 +34,24 @@ namespace ExamplePlugin
         public void Initialize(ToolStripDropDown dropDown, IShell parent)
         {
             this.shell = parent;
-            ToolStripButton toolStripButton2 = new ToolStripButton("AR(1)");
-            toolStripButton2.Click += new EventHandler(this.MenuCall);
+            ToolStripButton adaptiveButton = new ToolStripButton("AR(1)");
+            adaptiveButton.Click += new EventHandler(this.MenuCall);
 
-            ToolStripMenuItem item = new ToolStripMenuItem("Adaptive",
-                null, new ToolStripItem[] { toolStripButton2 });
-            dropDown.Items.Add(item);
+            ToolStripMenuItem adaptiveItem = new ToolStripMenuItem("Adaptive",
+                null, new ToolStripItem[] { adaptiveButton });
+            dropDown.Items.Add(adaptiveItem);
 
-            ToolStripButton toolStripButton3 = new ToolStripButton("AR(1)");
-            toolStripButton3.Click += new EventHandler(this.MenuCall2);
-            ToolStripMenuItem item2 = new ToolStripMenuItem("Switching",
-                                Resources.switcharma, toolStripButton3);
-            dropDown.Items.Add(item2);
+            ToolStripButton switchingButton = new ToolStripButton("AR(1)");
+            switchingButton.Click += new EventHandler(this.MenuCall2);
+            ToolStripMenuItem switchingItem = new ToolStripMenuItem("Switching",
+                                Resources.switcharma, switchingButton);
+            dropDown.Items.Add(switchingItem);
 
-            ToolStripButton toolStripButton4 = new ToolStripButton("ACF Model");
-            toolStripButton4.Click += new EventHandler(this.MenuCall3);
-            ToolStripMenuItem item3 = new ToolStripMenuItem("Experimental",
-                                null, new ToolStripItem[]{toolStripButton4});
-            dropDown.Items.Add(item3);
+            ToolStripButton acfButton = new ToolStripButton("ACF Model");
+            acfButton.Click += new EventHandler(this.MenuCall3);
+            ToolStripMenuItem experimentalItem = new ToolStripMenuItem("Experimental",
+                                null, new ToolStripItem[]{acfButton});
+            dropDown.Items.Add(experimentalItem);
 
 
             dropDown.AutoSize = false;
@@ -105,8 +105,7 @@ namespace ExamplePlugin
 
             if (input.ShowDialog() == DialogResult.OK)
             {
-                TorteDex.ModelFramework.Models.ACFModel model =
-                    new TorteDex.ModelFramework.Models.ACFModel(input.AROrder);
+                ACFModel model = new ACFModel(input.AROrder);
                 shell.DropIntoWorkspace(model);
             }
             input.Dispose();
