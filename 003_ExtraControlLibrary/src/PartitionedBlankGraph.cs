@@ -327,8 +327,7 @@ namespace ExtraControlLibrary
       // Screen y grows downward, so the value is negated. y0 lands on Bottom and y1 on Top.
       // Example: Bottom 300, Height 200, range 0..10, ty 2.5 gives 250. The result is truncated
       // and not clamped, and y1 must differ from y0.
-      int q = (int)((-(ty - y0) / (y1 - y0)) * this.GraphRectangle.Height + this.GraphRectangle.Bottom);
-      return q;
+      return (int)((-(ty - y0) / (y1 - y0)) * this.GraphRectangle.Height + this.GraphRectangle.Bottom);
     }
 
     /// <summary>
@@ -340,8 +339,7 @@ namespace ExtraControlLibrary
     {
       double min = this.MinYValue();
       double max = this.MaxYValue();
-      float p = (float)((-(ty - min) / (max - min)) * this.GraphRectangle.Height + this.GraphRectangle.Bottom);
-      return p;
+      return (float)((-(ty - min) / (max - min)) * this.GraphRectangle.Height + this.GraphRectangle.Bottom);
     }
 
     /// <summary>
@@ -353,8 +351,7 @@ namespace ExtraControlLibrary
     {
       double min = this.MinYValue();
       double max = this.MaxYValue();
-      int q = (int)((-(ty - min) / (max - min)) * this.GraphRectangle.Height + this.GraphRectangle.Bottom);
-      return q;
+      return (int)((-(ty - min) / (max - min)) * this.GraphRectangle.Height + this.GraphRectangle.Bottom);
     }
 
     /// <summary>
@@ -369,8 +366,7 @@ namespace ExtraControlLibrary
 
       // Values outside LeftXValue..RightXValue map outside the graph rectangle. The range ends
       // must differ.
-      float q = (float)(((tx - xl) / (xh - xl)) * this.GraphRectangle.Width + this.GraphRectangle.Left);
-      return q;
+      return (float)(((tx - xl) / (xh - xl)) * this.GraphRectangle.Width + this.GraphRectangle.Left);
     }
 
     /// <summary>
@@ -383,8 +379,7 @@ namespace ExtraControlLibrary
       double xl = this.LeftXValue();
       double xh = this.RightXValue();
 
-      int q = (int)(((tx - xl) / (xh - xl)) * this.GraphRectangle.Width + this.GraphRectangle.Left);
-      return q;
+      return (int)(((tx - xl) / (xh - xl)) * this.GraphRectangle.Width + this.GraphRectangle.Left);
     }
 
     /// <summary>
@@ -715,13 +710,10 @@ namespace ExtraControlLibrary
 
       if (g != null)
       {
-        StringFormat f;
-
-        using (StringFormat g_f = new StringFormat())
+        using (StringFormat f = new StringFormat())
         {
-          g_f.Alignment = StringAlignment.Center;
-          f = g_f;
-    
+          f.Alignment = StringAlignment.Center;
+
           Rectangle prev_rect = new Rectangle(0, 0, 0, 0);
 
           for (int q = 0; q < yaxisvals.Count; q++)
@@ -760,11 +752,8 @@ namespace ExtraControlLibrary
 
       if (x_g != null)
       {
-        XStringFormat f;
-
-        XStringFormat sf = new XStringFormat();
-        sf.Alignment = XStringAlignment.Center;
-        f = sf;
+        XStringFormat f = new XStringFormat();
+        f.Alignment = XStringAlignment.Center;
 
         Rectangle prev_rect = new Rectangle(0, 0, 0, 0);
 
@@ -791,7 +780,7 @@ namespace ExtraControlLibrary
             int lx = this.YLabelRectangle.Left;
             int ly = this.YLabelRectangle.Top + this.YLabelRectangle.Height / 2;
             // No vertical direction is set here, so PDF output draws the axis label horizontally.
-            x_g.DrawString(label, (XFont)label_font, (XBrush)Brushes.Black, (double)lx, (double)ly - (lsz.Height / 2), f);
+            x_g.DrawString(label, (XFont)label_font, (XBrush)Brushes.Black, lx, ly - (lsz.Height / 2), f);
           }
         }
       }

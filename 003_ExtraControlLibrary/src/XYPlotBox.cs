@@ -367,7 +367,7 @@ namespace ExtraControlLibrary
                     double currentX = pixelX[0];
                     double currentMinY = xyData[0, 1];
                     double currentMaxY = currentMinY;
-                    // Indices of current W point and -- interval values above.
+                    // Indices of the minimum and maximum y values in the current interval.
                     int currentMinYIndex = start, currentMaxYIndex = start;
 
                     // Screen y grows downward, so ymin maps to Bottom and ymax to Top. With ymin =
@@ -452,9 +452,9 @@ namespace ExtraControlLibrary
                     // Draw the point markers, one at each point.
                     for (int k = 0; k < pointsToDrawInCode.Count; k++)
                     {
-                        int gogo = pointsToDrawInCode[k];
-                        double thisPixelY = pixelY[gogo];
-                        PutPointMarker(g, xyPen, pixelX[gogo], thisPixelY);
+                        int pointIndex = pointsToDrawInCode[k];
+                        double thisPixelY = pixelY[pointIndex];
+                        PutPointMarker(g, xyPen, pixelX[pointIndex], thisPixelY);
                     }
                     foreach (Pen p in pen) p.Dispose();
                 }
@@ -543,7 +543,7 @@ namespace ExtraControlLibrary
                         double currentX = pixelX[0];
                         double currentMinY = xyData[0, 1];
                         double currentMaxY = currentMinY;
-                        // Indices of current W point and -- interval values above.
+                        // Indices of the minimum and maximum y values in the current interval.
                         int currentMinYIndex = start, currentMaxYIndex = start;
 
                         pixelY[0] = -(currentMinY - ymin) / (ymax - ymin) * GraphRectangle.Height
@@ -605,9 +605,9 @@ namespace ExtraControlLibrary
                         // Draw the point markers, one at each point.
                         for (int k = 0; k < pointsToDrawInCode.Count; k++)
                         {
-                            int gogo = pointsToDrawInCode[k];
-                            double thisPixelY = pixelY[gogo];
-                            PutPointMarker(g, xyPen, (int)pixelX[gogo], (int)thisPixelY);
+                            int pointIndex = pointsToDrawInCode[k];
+                            double thisPixelY = pixelY[pointIndex];
+                            PutPointMarker(g, xyPen, (int)pixelX[pointIndex], (int)thisPixelY);
 
                         }
                     }

@@ -79,7 +79,7 @@ namespace ExtraControlLibrary.Forms {
             // widest line of 50: 4+16+50 = 70 by 42+20+4 = 66.
             ret = new Size(4 + 2 * this.xOffset + maxWidth, lineHeight * this.StringList.Count + 2 * this.yOffset + 4);
          } finally {
-            if (f != null) { ((IDisposable)f).Dispose(); }
+            if (f != null) { f.Dispose(); }
             g.Dispose();
          }
          return ret;
